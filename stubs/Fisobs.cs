@@ -43,7 +43,7 @@ namespace Fisobs.Creatures {
         public (float, float) SandboxPerformanceCost;
         public float LoadedPerformanceCost;
         public ShelterDanger ShelterDanger;
-        public (KillScore score, SandboxUnlockID unlock, SandboxUnlockID parent) Unlock;
+        public (KillScore, SandboxUnlockID, SandboxUnlockID) Unlock;
 
         protected Critob(CreatureTemplate.Type type) => Type = type;
         public void RegisterUnlock(KillScore killScore, SandboxUnlockID unlock, SandboxUnlockID parent) => Unlock = (killScore, unlock, parent);

@@ -71,8 +71,8 @@ namespace IL {
         public static event ILContext.Manipulator Update { add => Manipulate("Update", value); remove { } }
 
         static void Manipulate(string method, ILContext.Manipulator manipulator) {
-            var module = ModuleDefinition.ReadModule(typeof(global::VultureTentacle).Assembly.Location);
-            var il = new ILContext(module.GetType(nameof(VultureTentacle)).Methods.First(m => m.Name == method));
+            var type = ModuleDefinition.ReadModule(typeof(global::VultureTentacle).Assembly.Location).GetType(nameof(VultureTentacle));
+            var il = new ILContext(type.Methods.First(m => m.Name == method));
             manipulator(il);
             Patched[method] = il;
         }

@@ -173,7 +173,7 @@ public class Vulture : Creature {
     public BodyChunk snapAt;
     public int snapFrames;
     public float tuskCharge = 1f;
-    public bool ChargingSnap => snapFrames > 0 && snapFrames <= 25;
+    public bool ChargingSnap => snapFrames is > 0 and <= 25;
     public bool Snapping => snapFrames > 25;
     public bool IsKing => Template.type == CreatureTemplate.Type.KingVulture;
 
@@ -251,9 +251,7 @@ public class VultureTentacle : Tentacle {
     public Mode mode;
     public Vulture vulture => owner as Vulture;
 
-    public VultureTentacle(Vulture vulture) : base(vulture) {
-        tChunks = new Chunk[8];
-    }
+    public VultureTentacle(Vulture vulture) : base(vulture) => tChunks = new Chunk[8];
 
     public void Update() {
         for (int i = 1; i < tChunks.Length; i++) {
@@ -362,7 +360,7 @@ public class VultureGraphics(Vulture vulture) {
 }
 
 public class RoomCamera {
-    public readonly Dictionary<string, FContainer> containers = new();
+    readonly Dictionary<string, FContainer> containers = new();
     public FContainer ReturnFContainer(string name) => containers.TryGetValue(name, out var container) ? container : containers[name] = new();
 
     public void AddSpritesToContainers(SpriteLeaser sLeaser) => sLeaser.drawable.AddToContainer(sLeaser, this, null);

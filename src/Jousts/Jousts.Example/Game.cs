@@ -4,7 +4,7 @@ using UnityEngine;
 
 namespace Jousts.Example;
 
-// The game's part: loads the plugin once as BepInEx and Unity do, spawns and draws creatures.
+// The game's part: loads the plugin once as Unity does, spawns and draws.
 public static class Game {
     public static readonly PluginMain Plugin = Load();
     public static readonly World World = new();

@@ -37,7 +37,7 @@ foreach (var v in new[] { vulture, hunter }) {
 var (graphics, camera, leaser) = Game.Draw(joust);
 var tip = ((TriangleMesh)leaser.sprites[graphics.Needle]).vertices[0];
 var feather = leaser.sprites[graphics.BackFeatherSprite(0)];
-Console.Write($"{leaser.sprites.Length} sprites; needle tip {tip.x:0},{tip.y:0} from the eyes; back feathers in Midground {feather.container == camera.ReturnFContainer("Midground")}");
+Console.Write($"{graphics.TotalSprites} + {leaser.sprites.Length - graphics.TotalSprites} sprites; needle tip {tip.x:0},{tip.y:0} from the eyes; back feathers in Midground {feather.container == camera.ReturnFContainer("Midground")}");
 camera.AddSpritesToContainers(leaser);
 var parts = new[] { graphics.MaskSprite, graphics.HeadSprite, graphics.TuskSprite(0), graphics.BackShieldSprite(0), graphics.AppendageSprite(0), graphics.FeatherSprite(0, 3), graphics.FeatherSprite(0, 4) };
 Console.WriteLine($", then Background {feather.container == camera.ReturnFContainer("Background")}; mask, head, tusk, shield, appendage, feathers 3 and 4 shown: {string.Join(" ", parts.Select(i => leaser.sprites[i].isVisible))}");

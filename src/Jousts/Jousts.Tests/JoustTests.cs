@@ -27,7 +27,8 @@ public class JoustTests {
     [Fact]
     public void AJoustIsRealizedFromItsWorldFileNamesWithItsRelationships() {
         Assert.True(WorldLoader.CreatureTypeFromString("JOUST") == JoustCritob.Joust && joust.AI is VultureAI && joust.abstractCreature.state is Vulture.VultureState);
-        var pairs = new[] { (JoustCritob.Joust, Slugcat), (JoustCritob.Joust, KingVulture), (JoustCritob.Joust, RedLizard), (GreenLizard, JoustCritob.Joust), (Centipede, JoustCritob.Joust), (Centiwing, JoustCritob.Joust) };
+        var type = joust.Template.type;
+        var pairs = new[] { (type, Slugcat), (type, KingVulture), (type, RedLizard), (GreenLizard, type), (Centipede, type), (Centiwing, type) };
         Assert.Equal("Eats 0.5 Eats 2 Afraid 0.75 Afraid 0.75 Rivals 0.75 Attacks 0.75", string.Join(" ", pairs.Select(p => CreatureTemplate.Of(p.Item1).CreatureRelationship(p.Item2)).Select(r => $"{r.type} {r.intensity}")));
     }
 
