@@ -8,7 +8,7 @@ using UnityEngine;
 
 namespace On {
     // Wraps a method's own body in each hook, the last added outermost, each handed the rest as orig.
-    public static class Hook {
+    static class Hook {
         public static T Wrap<T, A>(Action<T, A> hooks, T body) where T : Delegate => Fold(hooks, body, (h, orig) => (Action<A>)(a => h(orig, a)));
         public static T Wrap<T, A, B>(Action<T, A, B> hooks, T body) where T : Delegate => Fold(hooks, body, (h, orig) => (Action<A, B>)((a, b) => h(orig, a, b)));
         public static T Wrap<T, A, B, C, D>(Action<T, A, B, C, D> hooks, T body) where T : Delegate => Fold(hooks, body, (h, orig) => (Action<A, B, C, D>)((a, b, c, d) => h(orig, a, b, c, d)));
