@@ -51,7 +51,7 @@ public class JoustTests {
         for (int i = 0; i < 25 && joust.grasps[0] == null; i++) room.Update();
         Assert.True(joust.grasps[0]?.grabbedChunk == prey && room.objects.Count(o => o is WaterDrip) == 10 && Heard(SoundID.Drop_Bug_Grab_Creature));
         room.Update();
-        Assert.Equal((28f, false), ((prey.pos - joust.Head().pos).magnitude, prey.collideWithTerrain));
+        Assert.Equal((28f, false, 10), ((prey.pos - joust.Head().pos).magnitude, prey.collideWithTerrain, room.objects.Count(o => o is WaterDrip)));
         Game.Spawn(room, "Slugcat", 0f).Grab(prey.owner, 0, 0, Creature.Grasp.Shareability.NonExclusive, 1f, true, true);
         joust.Carry();
         Assert.True(joust.grasps[0] == null && prey.collideWithTerrain);

@@ -80,7 +80,7 @@ public class Joust : Vulture, IProjectileTracer {
         }
     }
     public void Stab(BodyChunk chunk, Vector2 needleTipPos, float headAngle) {
-        if (hasStabbedThisFrame) return;
+        if (hasStabbedThisFrame || grasps[0]?.grabbed == chunk.owner) return;
         hasStabbedThisFrame = true;
         for (int i = 0; i < 10; i++) {
             room.AddObject(new WaterDrip(needleTipPos, Custom.DegToVec(headAngle + Random.Range(-90, 90)) * Random.Range(1f, 20f), false));
