@@ -6,7 +6,7 @@ namespace Jousts;
 
 public class JoustGraphics : VultureGraphics {
     public Joust vulture { get { return base.vulture as Joust; } }
-    public int Needle { get { return base.TotalSprites - 1 + 1; } }
+    public int Needle { get { return base.TotalSprites; } }
     public int TotalAddedSprites { get { return 1 + (totalBackFeathers + totalBackFeathers); } }
     public int totalBackFeathers = 8;
     private float lerpedVelX = 0f;
@@ -71,18 +71,18 @@ public class JoustGraphics : VultureGraphics {
             for (int i = 0; i < totalBackFeathers; i++) {
                 int feather = i % 2 == 0 ? i + 1 : i;
                 sLeaser.sprites[BackFeatherSprite(i)].color = palette.blackColor;
-                sLeaser.sprites[BackFeatherColorSprite(i)].color = Color.Lerp(Color.white, ColorA.rgb, (float)feather / (float)feathersPerWing);
+                sLeaser.sprites[BackFeatherColorSprite(i)].color = Color.Lerp(Color.white, ColorA.rgb, (float)feather / feathersPerWing);
             }
         }
 
         for (int side = 0; side < vulture.tentacles.Length; side++) {
             for (int f = 0; f < feathersPerWing; f++) {
-                float scaleY = Mathf.Lerp(0f, 0.5f, (float)f / (float)feathersPerWing);
+                float scaleY = Mathf.Lerp(0f, 0.5f, (float)f / feathersPerWing);
                 sLeaser.sprites[FeatherSprite(side, f)].scaleY = scaleY;
                 sLeaser.sprites[FeatherColorSprite(side, f)].scaleY = scaleY;
 
                 if (!shadowMode) {
-                    sLeaser.sprites[FeatherColorSprite(side, f)].color = Color.Lerp(Color.white, ColorA.rgb, (float)f / (float)feathersPerWing);
+                    sLeaser.sprites[FeatherColorSprite(side, f)].color = Color.Lerp(Color.white, ColorA.rgb, (float)f / feathersPerWing);
                 }
             }
         }
