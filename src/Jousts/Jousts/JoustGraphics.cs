@@ -121,7 +121,7 @@ public class JoustGraphics : VultureGraphics {
         HSLColor color = ColorA;
         color.lightness = 0.9f;
         (sLeaser.sprites[Needle] as TriangleMesh).verticeColors[0] = color.rgb;
-        (sLeaser.sprites[Needle] as TriangleMesh).MoveVertice(0, Custom.DegToVec(vulture.needleDir) * 40f);
+        (sLeaser.sprites[Needle] as TriangleMesh).MoveVertice(0, Custom.DegToVec(vulture.needleDir) * Joust.needleLength);
         (sLeaser.sprites[Needle] as TriangleMesh).MoveVertice(1, Custom.DegToVec(vulture.needleDir - 90f) * 2f);
         (sLeaser.sprites[Needle] as TriangleMesh).MoveVertice(2, Custom.DegToVec(vulture.needleDir + 90f) * 2f);
     }
