@@ -51,7 +51,7 @@ namespace On {
     }
 
     public static class VultureGraphics {
-        public delegate void orig_AddToContainer(global::VultureGraphics self, RoomCamera.SpriteLeaser sLeaser, RoomCamera rCam, FContainer newContatiner);
+        public delegate void orig_AddToContainer(global::VultureGraphics self, RoomCamera.SpriteLeaser sLeaser, RoomCamera rCam, FContainer newContainer);
         public static Action<orig_AddToContainer, global::VultureGraphics, RoomCamera.SpriteLeaser, RoomCamera, FContainer> AddToContainer;
     }
 

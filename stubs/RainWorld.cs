@@ -352,11 +352,11 @@ public class VultureGraphics(Vulture vulture) {
         sLeaser.sprites[BodySprite].rotation = Custom.VecToDeg(vulture.Head().pos - vulture.firstChunk.pos);
     }
 
-    public virtual void AddToContainer(RoomCamera.SpriteLeaser sLeaser, RoomCamera rCam, FContainer newContatiner) =>
+    public virtual void AddToContainer(RoomCamera.SpriteLeaser sLeaser, RoomCamera rCam, FContainer newContainer) =>
         On.Hook.Wrap(On.VultureGraphics.AddToContainer, (self, leaser, cam, container) => {
             container ??= cam.ReturnFContainer("Midground");
             foreach (var sprite in leaser.sprites) container.AddChild(sprite);
-        })(this, sLeaser, rCam, newContatiner);
+        })(this, sLeaser, rCam, newContainer);
 }
 
 public class RoomCamera {

@@ -34,8 +34,8 @@ public static class JoustHooks {
         }
     }
 
-    private static void VultureGraphics_AddToContainer(On.VultureGraphics.orig_AddToContainer orig, VultureGraphics self, RoomCamera.SpriteLeaser sLeaser, RoomCamera rCam, FContainer newContatiner) {
-        orig.Invoke(self, sLeaser, rCam, newContatiner);
+    private static void VultureGraphics_AddToContainer(On.VultureGraphics.orig_AddToContainer orig, VultureGraphics self, RoomCamera.SpriteLeaser sLeaser, RoomCamera rCam, FContainer newContainer) {
+        orig.Invoke(self, sLeaser, rCam, newContainer);
         if (self.vulture.Template.type == JoustCritob.Joust) {
             if (sLeaser.sprites.Length != self.TotalSprites + (self as JoustGraphics).TotalAddedSprites) {
                 return;
@@ -62,10 +62,10 @@ public static class JoustHooks {
 
                     if (self.focusCreature.representedCreature.realizedCreature is Creature targetCreature) {
                         if (targetCreature.bodyChunks.Length > 0) {
-                            BodyChunk bodyChunks = targetCreature.bodyChunks[UnityEngine.Random.Range(0, targetCreature.bodyChunks.Length)];
+                            BodyChunk targetChunk = targetCreature.bodyChunks[UnityEngine.Random.Range(0, targetCreature.bodyChunks.Length)];
 
-                            if (self.vulture.tuskCharge == 1f && self.vulture.snapFrames == 0 && !self.vulture.isLaserActive() && !self.vulture.safariControlled && Custom.DistLess(self.vulture.mainBodyChunk.pos, bodyChunks.pos, 500f) && self.vulture.room.VisualContact(self.vulture.bodyChunks[4].pos, bodyChunks.pos)) {
-                                self.vulture.Snap(bodyChunks);
+                            if (self.vulture.tuskCharge == 1f && self.vulture.snapFrames == 0 && !self.vulture.isLaserActive() && !self.vulture.safariControlled && Custom.DistLess(self.vulture.mainBodyChunk.pos, targetChunk.pos, 500f) && self.vulture.room.VisualContact(self.vulture.bodyChunks[4].pos, targetChunk.pos)) {
+                                self.vulture.Snap(targetChunk);
                                 self.vulture.room.PlaySound(SoundID.Slugcat_Flip_Jump, self.vulture.firstChunk);
                             }
                         }
