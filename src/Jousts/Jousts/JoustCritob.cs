@@ -26,13 +26,12 @@ public class JoustCritob : Critob {
     public override CreatureState CreateState(AbstractCreature acrit) => new Vulture.VultureState(acrit);
     public override AbstractCreatureAI CreateAbstractAI(AbstractCreature acrit) => new VultureAbstractAI(acrit.world, acrit);
     public override CreatureTemplate CreateTemplate() {
-        var template = new CreatureFormula(CreatureTemplate.Type.KingVulture, Type, "Joust")
+        return new CreatureFormula(CreatureTemplate.Type.KingVulture, Type, "Joust")
         {
             DefaultRelationship = new(CreatureTemplate.Relationship.Type.Eats, 2f),
             HasAI = true,
             Pathing = PreBakedPathing.Ancestral(CreatureTemplate.Type.Vulture)
         }.IntoTemplate();
-        return template;
     }
 
 
